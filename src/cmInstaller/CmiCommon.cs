@@ -25,7 +25,7 @@ namespace cmInstaller
 
         // URL locations
         // VersionsUrl is typically "https://www.vendor.example/CrashMagicAppResources/versions"
-        public string VersionsUrl => "https://www.vendor.example/CrashMagicAppResources/versions";
+        public string VersionsUrl => Properties.Settings.Default.VersionsUrl;
         // VersionsListUrl is typically "https://www.vendor.example/CrashMagicAppResources/versions/Versions.txt"
         public string VersionsListUrl => VersionsUrl + @"/Versions.txt";
 

@@ -379,10 +379,10 @@ namespace cmInstaller
                     using (ZipArchive lArchive = ZipFile.OpenRead(aZipFileName))
                     {
                         var lCmSchemaDiffItems = lArchive.Entries.
-                            Where(lCurrEntry => ((Path.GetDirectoryName(lCurrEntry.FullName) == "ProgramFiles\\Bin\\Util" &&
+                            Where(lCurrEntry => ((Path.GetDirectoryName(lCurrEntry.FullName) == Path.Combine("ProgramFiles", "Bin", "Util") &&
                             lCurrEntry.Name == "cmSchemaDiff.exe")
                             ||
-                            (Path.GetDirectoryName(lCurrEntry.FullName) == "ProgramFiles\\Bin\\PdDlls")));
+                            (Path.GetDirectoryName(lCurrEntry.FullName) == Path.Combine("ProgramFiles", "Bin", "PdDlls"))));
 
                         foreach (ZipArchiveEntry lCurrItem in lCmSchemaDiffItems)
                         {
@@ -573,7 +573,7 @@ namespace cmInstaller
         /// </summary>
         private static bool PathInsideFolder(string aBasePath, string aFullFileName)
         {
-            string lBase = Path.GetFullPath(string.IsNullOrEmpty(aBasePath) ? "." : aBasePath).TrimEnd('\\') + "\\";
+            string lBase = Path.GetFullPath(string.IsNullOrEmpty(aBasePath) ? "." : aBasePath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string lFull = Path.GetFullPath(aFullFileName);
             return lFull.StartsWith(lBase, StringComparison.OrdinalIgnoreCase);
         }

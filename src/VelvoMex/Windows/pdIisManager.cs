@@ -415,6 +415,7 @@ namespace VelvoMex.Windows
                 {
                     lVirtualElem.Attributes["userName"].Value = aUserName;
                     lVirtualElem.Attributes["password"].Value = aPassword;
+                    mServerManager.CommitChanges();
                     aStatus.Add(string.Format("+ Set userName: ({0})", lVirtualElem.Attributes["userName"].Value));
                     aStatus.Add("+ Set password: (***)");
                 }

@@ -12,5 +12,14 @@ namespace cmInstaller.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.vendor.example/CrashMagicAppResources/versions")]
+        public string VersionsUrl {
+            get {
+                return ((string)(this["VersionsUrl"]));
+            }
+        }
     }
 }
