@@ -17,7 +17,8 @@ namespace cmInstaller
         internal ConfigurationSettingsForm(CmiCommon aCommon)
         {
             InitializeComponent();
-            mCommon = aCommon;
+            // A CmiCommon of its own, so that the folder lists are the selected instance's.
+            mCommon = new CmiCommon(aCommon.InstanceName);
             this.Text = mCommon.DialogTitle;
             this.uxInstanceName.Text = mCommon.FullInstanceName;
         }

@@ -382,7 +382,7 @@ namespace cmInstaller
                             Where(lCurrEntry => ((Path.GetDirectoryName(lCurrEntry.FullName) == Path.Combine("ProgramFiles", "Bin", "Util") &&
                             lCurrEntry.Name == "cmSchemaDiff.exe")
                             ||
-                            (Path.GetDirectoryName(lCurrEntry.FullName) == Path.Combine("ProgramFiles", "Bin", "PdDlls"))));
+                            (Path.GetDirectoryName(lCurrEntry.FullName) == Path.Combine("ProgramFiles", "Bin", "PdDlls") && lCurrEntry.Name != string.Empty)));
 
                         foreach (ZipArchiveEntry lCurrItem in lCmSchemaDiffItems)
                         {
@@ -809,6 +809,8 @@ namespace cmInstaller
                     }
                 }
             }
+            // RePopulate reset the installers folder to the default; keep the one the label shows.
+            mCommon.InstallersFolder = uxInstallerFolder.Text;
 
             uxStatus.Text = lOldStatus;
 

@@ -273,8 +273,8 @@ namespace Microsoft.Web.Administration
     }
 
     /// <summary>
-    /// The child elements with one tag. A lookup by key that finds nothing returns null, and
-    /// removing null throws.
+    /// The child elements with one tag. A lookup by key that finds nothing returns null, removing
+    /// null throws, and adding a key that is already there throws.
     /// </summary>
     public class ConfigurationElementCollectionBase<T> : IEnumerable<T> where T : ConfigurationElement
     {
@@ -317,6 +317,8 @@ namespace Microsoft.Web.Administration
 
         internal T AddItem(string aKey, params object[] aContent)
         {
+            if (this[aKey] != null)
+                throw new InvalidOperationException("Cannot add duplicate collection entry with key '" + aKey + "'");
             var lElement = new XElement(mTag, new XAttribute(mKey, aKey), aContent);
             mParent.Add(lElement);
             return mWrap(lElement);

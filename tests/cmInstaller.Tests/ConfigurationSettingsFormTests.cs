@@ -16,13 +16,13 @@ namespace cmInstaller.Tests
             Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", mConfigFile);
         }
 
-        /// <summary>Clicks aButton on the form for the default instance, as MainForm opens it.</summary>
-        private static string[] Click(string aButton)
+        /// <summary>Clicks aButton on the form for aInstance, as MainForm opens it.</summary>
+        private static string[] Click(string aButton, string aInstance = "[Default]")
         {
             string[] lLines = null;
             Ui.Run(() =>
             {
-                var lCommon = new CmiCommon("") { InstanceName = "[Default]" };
+                var lCommon = new CmiCommon("") { InstanceName = aInstance };
                 using (var lForm = new ConfigurationSettingsForm(lCommon))
                 {
                     lForm.Show();
@@ -51,6 +51,12 @@ namespace cmInstaller.Tests
             Assert.Contains("+ name: (cmo)", lFirst);
             Assert.Contains("= Handler: (cmo) already exists", lSecond);
             Assert.Contains("= Mime entry already exists for (.pdxml)", lSecond);
+
+            Click("uxConfigureIis_Click", "East");
+            var lEast = new CmiCommon("East");
+            lSite = XDocument.Load(mConfigFile).Descendants("site").Single(aSite => (string)aSite.Attribute("name") == "CrashMagicEast");
+            Assert.Equal(new[] { lEast.FilesFolder, lEast.ProgramFilesGis }, new[] { "/CMFiles", "/services" }.Select(aPath =>
+                (string)lSite.Descendants("virtualDirectory").Single(aDir => (string)aDir.Attribute("path") == aPath).Attribute("physicalPath")));
         }
 
         [Fact]

@@ -72,7 +72,11 @@ namespace cmInstaller.Tests
             Ui.Run(() =>
             {
                 using (MainForm lForm = ShowMainForm())
+                {
                     InstallNew(lForm);
+                    Ui.Call(lForm, "uxInstallerList_DropDown", null, EventArgs.Empty);
+                    Assert.Equal(new[] { "cmoInstall_4-1-0-0.zip" }, Ui.Get<ComboBox>(lForm, "uxInstallerList").Items.Cast<string>());
+                }
             });
 
             Assert.True(File.Exists(mPaths.IsapiFolder + @"\cmo.dll"));

@@ -60,6 +60,7 @@ namespace cmInstaller.Tests
                 { "ProgramData/RequiredInstallerVersionNumber.txt", Text(aRequiredVersion) },
                 { "ProgramFiles/Bin/ISAPI/cmo.dll", Compile("[assembly: System.Reflection.AssemblyFileVersion(\"" + aVersion + "\")]", false) },
                 { "ProgramFiles/Bin/Util/cmSchemaDiff.exe", Compile(ToolSource, true) },
+                { "ProgramFiles/Bin/PdDlls/", new byte[0] },
                 { "ProgramFiles/Bin/PdDlls/pd.dll", Text("pd") },
                 { "ProgramData/$DONTOVERWRITE$settings.ini", Text("from " + aVersion) },
                 { "Common/" + aCommonFile, Text("common") },

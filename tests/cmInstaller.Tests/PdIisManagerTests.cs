@@ -154,6 +154,10 @@ namespace cmInstaller.Tests
         {
             var lIis = NewSite();
             lIis.AddNewApplicationPool("cmISAPI32", mFirst);
+            Assert.Equal("AddNewSite", Assert.Throws<Exception>(() => lIis.AddNewSite("CrashMagic", @"C:\pub", mFirst)).Message);
+            Assert.Equal("Add New ApplicationPool", Assert.Throws<Exception>(() => lIis.AddNewApplicationPool("cmISAPI32", mFirst)).Message);
+            Assert.Equal("Add New Application", Assert.Throws<Exception>(() => lIis.AddNewApplication("CrashMagic", "/cm", @"C:\isapi", mFirst)).Message);
+            Assert.Equal(new[] { "/", "/cm" }, Saved(Site).Elements("application").Select(aApp => (string)aApp.Attribute("path")));
             lIis.DeleteSite("CrashMagic", mFirst);
             lIis.DeleteApplicationPool("cmISAPI32", mFirst);
             Assert.Empty(Saved("system.applicationHost/sites").Elements());
