@@ -242,14 +242,13 @@ namespace cmInstaller
                 }
 
                 // If both versions are known then compare them.
-                if ((lInstallerVersion.Length > 0) & (lExistingVersion.Length > 0) & (lExistingVersion != lVersionNotFound))
+                Version lVer1, lVer2;
+                if (Version.TryParse(lInstallerVersion, out lVer1) & Version.TryParse(lExistingVersion, out lVer2))
                 {
-                    Version lVer1 = new Version(lInstallerVersion);
-                    Version lVer2 = new Version(lExistingVersion);
                     int lResult = lVer1.CompareTo(lVer2);
                     // Red here marks a package not newer than the installed program;
-                    // ValidControlValues treats any red as a downgrade warning, including the red
-                    // set above for an unsupported package.
+                    // ValidControlValues refuses an unsupported package first, so any red it then
+                    // sees is a downgrade warning.
                     if (lResult > 0)
                     {
                         uxCopyFilesDescription.ForeColor = Color.Black;
@@ -265,6 +264,13 @@ namespace cmInstaller
         private bool ValidControlValues()
         {
             List<string> lUpgradeInstances = SelectedInstanceList();
+
+            string lCheckVersion = CheckThatInstallerSupportsUpgrade();
+            if (lCheckVersion != string.Empty)
+            {
+                MessageBox.Show("Cannot install from this upgrade package. " + lCheckVersion, "Crash Magic Online Installation", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
 
             // Colour is the only signal carried from UpdateCopyFilesDescription, so the two
             // methods must agree on what red means.
@@ -588,6 +594,8 @@ namespace cmInstaller
         {
             if (!ValidControlValues())
                 return;
+            // A second click would run another extraction loop beside this one.
+            uxExtractFiles.Enabled = false;
 
             var lOldStatus = uxStatus.Text;
 
@@ -834,6 +842,7 @@ namespace cmInstaller
             }
 
             RePopulateInstanceList(uxUpgradeInstanceList);
+            uxExtractFiles.Enabled = true;
         }
 
         private void uxVersions_Click(object aSender, EventArgs aE)

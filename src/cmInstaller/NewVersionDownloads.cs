@@ -97,12 +97,11 @@ namespace cmInstaller
         }
 
         /// <summary>
-        /// An empty name passes this check, since it holds no invalid character and is neither "."
-        /// nor "..".
+        /// An empty name, from no selection or a trailing line break, fails this check too.
         /// </summary>
         private static bool IsPlainFileName(string aName)
         {
-            return aName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && aName != "." && aName != "..";
+            return aName != string.Empty && aName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && aName != "." && aName != "..";
         }
 
         void DownloadProgress(object sender, DownloadProgressChangedEventArgs e)

@@ -17,7 +17,7 @@ namespace Microsoft.Web.Administration
 
     public enum ProcessModelIdentityType { SpecificUser }
 
-    public class ServerManager
+    public class ServerManager : IDisposable
     {
         private readonly string mPath;
         private readonly XDocument mDocument;
@@ -41,6 +41,13 @@ namespace Microsoft.Web.Administration
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(mPath)));
             mDocument.Save(mPath);
+        }
+
+        /// <summary>
+        /// Holds no handle, only the loaded document, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         public Configuration GetApplicationHostConfiguration()

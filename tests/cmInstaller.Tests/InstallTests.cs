@@ -115,6 +115,12 @@ namespace cmInstaller.Tests
                     Ui.Get<ComboBox>(lForm, "uxInstallerList").SelectedItem = "cmoInstall_4-0-0-0.zip";
                     Assert.Equal("Upgrade existing (v4.2.0.0) instance of Crash Magic named 'cmo" + mName + "' to v4.0.0.0", lDescription.Text);
                     Assert.Equal(Color.Red, lDescription.ForeColor);
+
+                    // An installed cmo.dll without a version is not compared.
+                    File.WriteAllText(mPaths.IsapiFolder + @"\cmo.dll", "no version");
+                    Ui.Get<ComboBox>(lForm, "uxInstallerList").SelectedItem = "cmoInstall_4-2-0-0.zip";
+                    Assert.Equal("Upgrade existing (v) instance of Crash Magic named 'cmo" + mName + "' to v4.2.0.0", lDescription.Text);
+                    Assert.Equal(Color.Black, lDescription.ForeColor);
                 }
             });
 
@@ -133,8 +139,15 @@ namespace cmInstaller.Tests
                     var lDescription = Ui.Get<Label>(lForm, "uxCopyFilesDescription");
                     Assert.Equal("Cannot install from this upgrade package. Selected upgrade package requires a newer installer version: v99.0", lDescription.Text);
                     Assert.Equal(Color.Red, lDescription.ForeColor);
+
+                    Ui.Get<RadioButton>(lForm, "uxSelectNewInstance").Checked = true;
+                    Ui.Get<CheckBox>(lForm, "uxUseDefaultInstance").Checked = false;
+                    Ui.Get<TextBox>(lForm, "uxNewInstance").Text = mName;
+                    Ui.Call(lForm, "uxExtractFiles_Click", null, EventArgs.Empty);
+                    Assert.Equal(new[] { lDescription.Text }, Ui.Messages);
                 }
             });
+            Assert.False(Directory.Exists(mPaths.ProgramFiles));
         }
 
         [Fact]

@@ -44,6 +44,7 @@ namespace VelvoMex.Windows
                 // Nothing is written to the account database until CommitChanges; a duplicate
                 // group name fails here or on Add and is wrapped.
                 NewGroup.CommitChanges();
+                NewGroup.Dispose();
             }
             catch (Exception ex)
             {
@@ -66,11 +67,11 @@ namespace VelvoMex.Windows
 
                     //Get default local user flags
                     int flags = 0;
-                    // The value is read from userAccountControl but written to UserFlags; if the
-                    // first is null the flags start from zero.
-                    if (AD.Properties["userAccountControl"].Value != null)
+                    // The WinNT provider keeps them in UserFlags; if it is null the flags start from
+                    // zero.
+                    if (AD.Properties["UserFlags"].Value != null)
                     {
-                        flags = (int)AD.Properties["userAccountControl"].Value;
+                        flags = (int)AD.Properties["UserFlags"].Value;
                     }
 
                     //configure local user flags
@@ -79,6 +80,7 @@ namespace VelvoMex.Windows
                     AD.Properties["UserFlags"].Value = flags | 0x10000 | 0x0040;
 
                     AD.CommitChanges();
+                    AD.Dispose();
                 }
                 catch (Exception e)
                 {
@@ -97,7 +99,7 @@ namespace VelvoMex.Windows
             {
                 // Find throws when the name is missing, so any exception, not only "not found", is
                 // reported as false.
-                mActiveDirectory.Children.Find(aGroupName, "group");
+                mActiveDirectory.Children.Find(aGroupName, "group").Dispose();
                 return true;
             }
             catch
@@ -132,6 +134,8 @@ namespace VelvoMex.Windows
                 // The group Add method takes the ADsPath of the member, not its name.
                 Group.Invoke("Add", new object[] { AD.Path.ToString() });
                 Group.CommitChanges();
+                Group.Dispose();
+                AD.Dispose();
             }
             catch (Exception ex)
             {

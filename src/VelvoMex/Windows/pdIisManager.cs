@@ -23,6 +23,7 @@ namespace VelvoMex.Windows
         /// </summary>
         public void ReLoad()
         {
+            mServerManager.Dispose();
             mServerManager = new ServerManager();   // No way to refresh
         }
         public SiteCollection Sites

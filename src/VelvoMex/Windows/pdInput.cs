@@ -20,6 +20,7 @@ namespace VelvoMex.Windows
             // aValue gets the box's text whichever button closed the dialog, so callers must check
             // the returned result.
             aValue = iput.uxValue.Text;
+            iput.Dispose();
             return ret;
         }
     }
